@@ -54,6 +54,7 @@ namespace Localization_Editor
         private Thread CountWordsThread;
         public bool FormClosed = false;
         public bool FirstEdit = false;
+        private DataGridViewCellEventArgs NewRowChange;
         private MenuItem spellingSuggestions;
         private StringFormat FormatOfHeaders = new StringFormat();
         private StringFormat FormatOfCells = new StringFormat();
@@ -193,6 +194,31 @@ namespace Localization_Editor
         protected override void OnDefaultValuesNeeded(DataGridViewRowEventArgs e)
         {
             base.OnDefaultValuesNeeded(e);
+        }
+
+        /// <summary>
+        /// Mono commits a cell typed into the new row while the row is still the new row, whose
+        /// values read empty; the change is raised once the next new row has been added.
+        /// </summary>
+        protected override void OnCellValueChanged(DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex >= 0 && Rows[e.RowIndex].IsNewRow)
+            {
+                NewRowChange = e;
+                return;
+            }
+            base.OnCellValueChanged(e);
+        }
+
+        protected override void OnUserAddedRow(DataGridViewRowEventArgs e)
+        {
+            base.OnUserAddedRow(e);
+            if (NewRowChange != null)
+            {
+                DataGridViewCellEventArgs Change = NewRowChange;
+                NewRowChange = null;
+                base.OnCellValueChanged(Change);
+            }
         }
 
         private void InsetRow(System.Object sender, System.EventArgs e)
@@ -841,8 +867,6 @@ namespace Localization_Editor
                                 AddWordItem.Tag = Word;
                                 AddWordItem.Click += new System.EventHandler(SubItemAddWord_Click);
                                 WordItem.MenuItems.Add(AddWordItem);
-                                // A word with no suggestions gets no submenu, although its "Add
-                                // word" item was already built.
                                 if (WordSuggestions != null && WordSuggestions.Count > 0)
                                 {
                                     WordItem.MenuItems.Add(new MenuItem("-"));
@@ -853,8 +877,8 @@ namespace Localization_Editor
                                         SuggestionItem.Click += new System.EventHandler(SubItem_Click);
                                         WordItem.MenuItems.Add(SuggestionItem);
                                     }
-                                    spellingSuggestions.MenuItems.Add(WordItem);
                                 }
+                                spellingSuggestions.MenuItems.Add(WordItem);
                             }
                         }
                     }
@@ -1003,7 +1027,10 @@ namespace Localization_Editor
                                 // Writing the value back raises this handler again; the first call
                                 // sees a space and skips the backup, and the second call, with
                                 // underscores, records it once.
-                                base[e.ColumnIndex, e.RowIndex].Value = CurrentTextKey.Replace(' ', '_');          
+                                if (onSpaceInTextKey)
+                                {
+                                    base[e.ColumnIndex, e.RowIndex].Value = CurrentTextKey.Replace(' ', '_');
+                                }
                             }
                         }
                         if (e.ColumnIndex == 1)
@@ -1142,9 +1169,9 @@ namespace Localization_Editor
                 {
                     bool Different = false;
 
-                    // When h has reached the first backup entry while i still has rows above it,
-                    // those rows count as extra.
-                    if (h == 0 && i > 0)
+                    // When h has reached the first backup entry while i still has rows above it, or
+                    // has passed it, those rows count as extra.
+                    if (h < 0 || (h == 0 && i > 0))
                     {
                         Different = true;
                     }
@@ -1397,7 +1424,7 @@ namespace Localization_Editor
                 {
                     if (!Row.IsNewRow)
                     {
-                        if (Row.Cells[0].Value.ToString().Equals(Key, StringComparison.OrdinalIgnoreCase))
+                        if ((Row.Cells[0].Value != null ? Row.Cells[0].Value.ToString() : "").Equals(Key, StringComparison.OrdinalIgnoreCase))
                         {
                             Row.Visible = true;
                         }
@@ -1483,9 +1510,9 @@ namespace Localization_Editor
 
             foreach (DataGridViewRow Row in Rows)
             {
-                if (!Row.IsNewRow || (Row.Visible && !EffectInvs))
+                if (!Row.IsNewRow && (Row.Visible || EffectInvs))
                 {
-                    if (Row.Cells[0].Value.ToString().StartsWith(";"))
+                    if ((Row.Cells[0].Value != null ? Row.Cells[0].Value.ToString() : "").StartsWith(";"))
                     {
                         Row.Visible = true;
                         continue;
@@ -1970,7 +1997,10 @@ namespace Localization_Editor
 
         public void InsertRows(int Index, List<Entry> Entrys)
         {
-
+            for (int i = 0; i < Entrys.Count; ++i)
+            {
+                InserRow(Index + i, Entrys[i].textKey, Entrys[i].textValue, Helper.ToColor(Entrys[i].color));
+            }
         }
 
         public void ChangeRow(int Index, string Key, string Text, Color Color)
