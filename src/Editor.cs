@@ -294,6 +294,10 @@ namespace Localization_Editor
             Localization Localization = ExcelExporter.ImportFromExcel(Path);
             BackUpSteps.Clear();
             Grid.SetCurrentLocalization(Localization);
+            // Under Mono every row that SetCurrentLocalization adds raises CellValueChanged, which
+            // counts the words of the rows before it; count the shown rows again.
+            Grid.CountWord(CurrentLocalization);
+            Grid.SelectionChangedEventUnhandled = true;
             HeadlinePopulate();
         }
 

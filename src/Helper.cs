@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -141,6 +142,22 @@ namespace Localization_Editor
                 }
             }
             return Paths;
+        }
+
+        /// <summary>
+        /// Hands a file to the system's opener. Mono on Linux starts only programs through
+        /// Process.Start, so there the file goes to xdg-open.
+        /// </summary>
+        public static void OpenFile(string Path)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                Process.Start("xdg-open", "\"" + Path + "\"");
+            }
+            else
+            {
+                Process.Start(Path);
+            }
         }
     }
 }

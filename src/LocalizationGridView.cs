@@ -187,8 +187,13 @@ namespace Localization_Editor
             
         }
 
+        /// <summary>
+        /// Mono starts an edit on a letter key even with Ctrl or Alt held, as in Ctrl+C; those
+        /// keys are shortcuts, not typing.
+        /// </summary>
         private void LocalizationGridView_CellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
         {
+            e.Cancel = (ModifierKeys & (Keys.Control | Keys.Alt)) != 0;
         }
 
         protected override void OnDefaultValuesNeeded(DataGridViewRowEventArgs e)
@@ -411,7 +416,7 @@ namespace Localization_Editor
                     {
                         if (path != null)
                         {
-                            Process.Start(path);
+                            Helper.OpenFile(path);
                         }
                     }
                 }
@@ -439,8 +444,11 @@ namespace Localization_Editor
                 {
                     if (CurrentCell.IsInEditMode)
                     {
-                        DataGridViewCell Cell = CurrentCell;
-                        Cell.Value = Cell.Value + Environment.NewLine;
+                        // The line break goes into the editing box; Mono does not show a value set
+                        // on the cell while it is edited, and the box's text would overwrite it.
+                        TextBox Box = (TextBox)EditingControl;
+                        Box.Text = Box.Text + Environment.NewLine;
+                        Box.SelectionStart = Box.Text.Length;
                         return true;
                     }
                 }
@@ -2108,7 +2116,7 @@ namespace Localization_Editor
             {
                 if (path != null)
                 {
-                    Process.Start(path);
+                    Helper.OpenFile(path);
                 }
             }
         }

@@ -65,6 +65,7 @@ namespace Localization_Editor
         /// </summary>
         public void StartChecking()
         {
+            MisspelledWords.Clear();
             foreach (string Word in Words)
             {
                 if (!IsCorrect(Word) && !MisspelledWords.Contains(Word))
@@ -72,24 +73,19 @@ namespace Localization_Editor
                     MisspelledWords.Add(Word);
                 }
             }
-            MarkRows();
+            foreach (DataGridViewRow Row in ValueRows())
+            {
+                MarkCell(Convert.ToString(Row.Cells[1].Value), Row.Cells[1]);
+            }
         }
 
+        /// <summary>
+        /// Marks one cell, then counts the misspelled words of the grid again.
+        /// </summary>
         public void SetCheckSentence(string Text, DataGridViewCell Cell)
         {
-            bool Misspelled = false;
-            foreach (string Word in SplitWords(Text))
-            {
-                if (!IsCorrect(Word))
-                {
-                    Misspelled = true;
-                    if (!MisspelledWords.Contains(Word))
-                    {
-                        MisspelledWords.Add(Word);
-                    }
-                }
-            }
-            Cell.ErrorText = Misspelled ? "Misspelled words" : "";
+            MarkCell(Text, Cell);
+            Reload();
         }
 
         public List<string> getMisspelledWords()
@@ -135,27 +131,35 @@ namespace Localization_Editor
         /// </summary>
         public void Reload()
         {
-            MisspelledWords.Clear();
             Words.Clear();
-            foreach (DataGridViewRow Row in Rows)
+            foreach (DataGridViewRow Row in ValueRows())
             {
-                if (!Row.IsNewRow && !Convert.ToString(Row.Cells[0].Value).StartsWith(";"))
-                {
-                    Words.AddRange(SplitWords(Convert.ToString(Row.Cells[1].Value)));
-                }
+                Words.AddRange(SplitWords(Convert.ToString(Row.Cells[1].Value)));
             }
             StartChecking();
         }
 
-        private void MarkRows()
+        private List<DataGridViewRow> ValueRows()
         {
+            List<DataGridViewRow> ValueRows = new List<DataGridViewRow>();
             foreach (DataGridViewRow Row in Rows)
             {
                 if (!Row.IsNewRow && !Convert.ToString(Row.Cells[0].Value).StartsWith(";"))
                 {
-                    SetCheckSentence(Convert.ToString(Row.Cells[1].Value), Row.Cells[1]);
+                    ValueRows.Add(Row);
                 }
             }
+            return ValueRows;
+        }
+
+        private void MarkCell(string Text, DataGridViewCell Cell)
+        {
+            bool Misspelled = false;
+            foreach (string Word in SplitWords(Text))
+            {
+                Misspelled |= !IsCorrect(Word);
+            }
+            Cell.ErrorText = Misspelled ? "Misspelled words" : "";
         }
 
         private bool IsCorrect(string Word)

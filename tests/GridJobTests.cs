@@ -130,6 +130,22 @@ public class GridJobTests
     }
 
     [Fact]
+    public void AltEnterAddsLineBreakWhileEditing()
+    {
+        using (EditorSession Session = new EditorSession(Row(Helper.COLOR_PH, "A", "first")))
+        {
+            Session.Grid.CurrentCell = Session.Grid[1, 0];
+            Session.Grid.BeginEdit(false);
+            Message Key = new Message();
+            object[] Args = { Key, Keys.Enter | Keys.Alt };
+            typeof(LocalizationGridView).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Session.Grid, Args);
+            ((TextBox)Session.Grid.EditingControl).SelectedText = "second";
+            Session.Grid.EndEdit();
+            Assert.Equal("first" + Environment.NewLine + "second", Session.Grid[1, 0].Value);
+        }
+    }
+
+    [Fact]
     public void StatusColoursFromContextMenu()
     {
         using (EditorSession Session = new EditorSession(Row(Helper.COLOR_PH, "A", "a"), Row(Helper.COLOR_PH, ";Section", "")))
