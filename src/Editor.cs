@@ -202,44 +202,42 @@ namespace Localization_Editor
             if (e.KeyCode == Keys.Enter)
             {
                 e.SuppressKeyPress = true;
-                Find(sender, e);
+                Search(false);
             }
         }
 
         private void Find(System.Object sender, System.EventArgs e)
         {
-            if (SearchBox.Text == "")
-            {
-                Grid.ClearSearch();
-            }
-            else if (SearchMode.SelectedIndex == 3)
-            {
-                ShowSearchMessage(Grid.FindExactKey(SearchBox.Text));
-            }
-            else
-            {
-                ShowSearchMessage(Grid.SelectBySearchParametars(SearchBox.Text, SearchMode.SelectedIndex));
-            }
+            Search(false);
         }
 
         private void FindInShownRows(System.Object sender, System.EventArgs e)
         {
+            Search(true);
+        }
+
+        /// <summary>
+        /// An empty search shows every row; a message that the search returns is shown.
+        /// </summary>
+        private void Search(bool InShownRows)
+        {
+            string Message = "";
             if (SearchBox.Text == "")
             {
                 Grid.ClearSearch();
             }
             else if (SearchMode.SelectedIndex == 3)
             {
-                ShowSearchMessage(Grid.FindExactKey(SearchBox.Text));
+                Message = Grid.FindExactKey(SearchBox.Text);
+            }
+            else if (InShownRows)
+            {
+                Message = Grid.ReSearch(SearchBox.Text, SearchMode.SelectedIndex);
             }
             else
             {
-                ShowSearchMessage(Grid.ReSearch(SearchBox.Text, SearchMode.SelectedIndex));
+                Message = Grid.SelectBySearchParametars(SearchBox.Text, SearchMode.SelectedIndex);
             }
-        }
-
-        private void ShowSearchMessage(string Message)
-        {
             if (Message != "")
             {
                 MessageBox.Show(this, Message, "Search");
