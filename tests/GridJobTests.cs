@@ -249,11 +249,11 @@ public class GridJobTests
     [Fact]
     public void SuggestionReplacesTheWord()
     {
-        using (EditorSession Session = new EditorSession(Row(Helper.COLOR_PH, "A", "a brwn fox")))
+        using (EditorSession Session = new EditorSession(Row(Helper.COLOR_PH, "A", "a qick fox")))
         {
-            MenuItem Word = SpellingMenuFor(Session, 1, 0).MenuItems.Cast<MenuItem>().Single(m => m.Text == "brwn");
-            Word.MenuItems.Cast<MenuItem>().First(m => m.Text == "brown").PerformClick();
-            Assert.Equal("a brown fox", Session.Grid[1, 0].Value);
+            MenuItem Word = SpellingMenuFor(Session, 1, 0).MenuItems.Cast<MenuItem>().Single(m => m.Text == "qick");
+            Word.MenuItems.Cast<MenuItem>().First(m => m.Text == "quick").PerformClick();
+            Assert.Equal("a quick fox", Session.Grid[1, 0].Value);
         }
     }
 
