@@ -118,7 +118,7 @@ namespace Localization_Editor
             {
                 BackUpSteps.Add(Step);
             }
-            CurrentLocalization = new Localization(Step);
+            CurrentLocalization = Step;
         }
 
         private static bool SameEntrys(Localization First, Localization Second)
