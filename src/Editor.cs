@@ -97,10 +97,11 @@ namespace Localization_Editor
             Sections.Size = new Size(220, 21);
             Sections.SelectedIndexChanged += new EventHandler(Sections_SelectedIndexChanged);
 
+            // The size comes before the anchored controls, which keep their margins from it.
+            ClientSize = new Size(808, 535);
             Controls.AddRange(new Control[] { SearchBox, SearchMode, FindButton, FindInShownButton, HideOnSearchBox, Sections });
 
             Controls.Add(Grid);
-            ClientSize = new Size(808, 535);
 
             FontItems[0].Checked = true;
             AddBackUpStep();
@@ -256,8 +257,11 @@ namespace Localization_Editor
             {
                 Item.Checked = Item == sender;
             }
-            Grid.DefaultCellStyle.Font = Grid.Fonts[Index];
-            // The grid flags its rows to be measured again; repaint them in the new font.
+            // Mono raises DefaultCellStyleChanged only when a style object is assigned; the grid
+            // then flags its rows to be measured again. Repaint them in the new font.
+            DataGridViewCellStyle Style = new DataGridViewCellStyle(Grid.DefaultCellStyle);
+            Style.Font = Grid.Fonts[Index];
+            Grid.DefaultCellStyle = Style;
             if (ChangeFont)
             {
                 ChangeFont = false;

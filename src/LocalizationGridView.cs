@@ -594,7 +594,8 @@ namespace Localization_Editor
             {
                 if (e.RowIndex >= 0 && e.ColumnIndex >= 0)
                 {
-                    if (base[e.ColumnIndex, e.RowIndex].Displayed)
+                    // Under Mono a cell's Displayed is always false; its row's is kept.
+                    if (Rows[e.RowIndex].Displayed)
                     {
 
                         DataGridViewRow Row = Rows[e.RowIndex];
@@ -763,7 +764,11 @@ namespace Localization_Editor
                             }
                         }
                     }
-                    DisplayWordCount(TotalWordCount, SelectedWordCount);
+                    // The header is painted on the window's thread.
+                    if (IsHandleCreated)
+                    {
+                        BeginInvoke(new Action(() => DisplayWordCount(TotalWordCount, SelectedWordCount)));
+                    }
                 }
                 Thread.Sleep(1000);
             }
@@ -2042,6 +2047,8 @@ namespace Localization_Editor
             {
                 Columns[1].HeaderCell.Value = "TEXT VALUE                Word count: " + SelectedNuber + "/" + TotalNumber;
             }
+            // Mono does not repaint a column header when its value changes.
+            Invalidate(GetCellDisplayRectangle(1, -1, false));
         }
         
         /// <summary>

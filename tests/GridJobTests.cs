@@ -23,6 +23,7 @@ public class GridJobTests
         Editor.Show();
         LocalizationGridView Grid = Editor.Controls.OfType<LocalizationGridView>().Single();
         Assert.Equal(new Point(12, 38), Grid.Location);
+        Assert.True(Editor.ClientRectangle.Contains(Grid.Bounds));
         Editor.Close();
         Assert.True(Grid.FormClosed);
     }
@@ -320,13 +321,41 @@ public class GridJobTests
     }
 
     [Fact]
-    public void FontSizeFromViewMenu()
+    public void FontSizeFromViewMenuAndRowsFitTheirLines()
     {
-        using (EditorSession Session = new EditorSession(Row(Helper.COLOR_PH, "A", "a")))
+        using (EditorSession Session = new EditorSession(Row(Helper.COLOR_PH, "A", "a"), Row(Helper.COLOR_PH, "B", "one\ntwo\nthree")))
         {
+            Session.Grid.Refresh();
+            int Height = Session.Grid.Rows[0].Height;
+            Assert.True(Session.Grid.Rows[1].Height > 2 * Height);
             Session.ClickMenu("View", "Font size 16");
             Assert.Equal(16, Session.Editor.getCurrentFont().Size);
             Assert.Same(Session.Grid.Fonts[1], Session.Grid.DefaultCellStyle.Font);
+            Session.Grid.Refresh();
+            Assert.True(Session.Grid.Rows[0].Height > Height);
+        }
+    }
+
+    [Fact]
+    public void HeaderPaintsWordCountOfCurrentSelection()
+    {
+        using (EditorSession Session = new EditorSession(Row(Helper.COLOR_PH, "A", "one two three"), Row(Helper.COLOR_PH, "B", "four")))
+        {
+            string Painted = "";
+            Session.Grid.CellPainting += (Sender, Args) =>
+            {
+                if (Args.RowIndex == -1 && Args.ColumnIndex == 1)
+                {
+                    Painted = Convert.ToString(Args.Value);
+                }
+            };
+            Session.Grid.CurrentCell = Session.Grid[1, 0];
+            DateTime End = DateTime.Now.AddSeconds(1.5);
+            while (DateTime.Now < End)
+            {
+                Application.DoEvents();
+            }
+            Assert.Contains("Word count: 3/", Painted);
         }
     }
 }
