@@ -55,6 +55,9 @@ namespace Localization_Editor
         public bool FormClosed = false;
         public bool FirstEdit = false;
         private DataGridViewCellEventArgs NewRowChange;
+        private string EditStartValue;
+        private bool KeyReleased;
+        private static bool IsMono = Type.GetType("Mono.Runtime") != null;
         private MenuItem spellingSuggestions;
         private StringFormat FormatOfHeaders = new StringFormat();
         private StringFormat FormatOfCells = new StringFormat();
@@ -188,12 +191,66 @@ namespace Localization_Editor
         }
 
         /// <summary>
-        /// Mono starts an edit on a letter key even with Ctrl or Alt held, as in Ctrl+C; those
-        /// keys are shortcuts, not typing.
+        /// Mono starts an edit on a letter key even with Ctrl or Alt held, as in Ctrl+C, and on a
+        /// right click on the current cell; those are shortcuts and the context menu, not typing.
+        /// The value the edit starts from is kept.
         /// </summary>
         private void LocalizationGridView_CellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
         {
-            e.Cancel = (ModifierKeys & (Keys.Control | Keys.Alt)) != 0;
+            e.Cancel = (ModifierKeys & (Keys.Control | Keys.Alt)) != 0 || MouseButtons == MouseButtons.Right || KeyReleased;
+            EditStartValue = Convert.ToString(base[e.ColumnIndex, e.RowIndex].Value);
+        }
+
+        /// <summary>
+        /// When Escape cancels an edit, Mono leaves the keyboard with the hidden edit box; the
+        /// grid takes it back.
+        /// </summary>
+        protected override bool ProcessDialogKey(Keys keyData)
+        {
+            bool Cancelling = keyData == Keys.Escape && IsCurrentCellInEditMode;
+            bool Handled = base.ProcessDialogKey(keyData);
+            if (Cancelling && !IsCurrentCellInEditMode)
+            {
+                ParentForm.ActiveControl = null;
+                Focus();
+            }
+            return Handled;
+        }
+
+        /// <summary>
+        /// Mono also starts an edit when a key is released (WM_KEYUP), as the C of Ctrl+C after
+        /// Ctrl; such an edit is cancelled.
+        /// </summary>
+        protected override bool ProcessKeyEventArgs(ref Message m)
+        {
+            KeyReleased = m.Msg == 0x101;
+            bool Handled = base.ProcessKeyEventArgs(ref m);
+            KeyReleased = false;
+            return Handled;
+        }
+
+        /// <summary>
+        /// Mono raises no CellMouseUp and no RowHeaderMouseDoubleClick for a row header, and its
+        /// OnCellMouseUp does not take one; they are raised here from the hit test.
+        /// </summary>
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            HitTestInfo HitInfo = HitTest(e.X, e.Y);
+            if (IsMono && HitInfo.Type == DataGridViewHitTestType.RowHeader)
+            {
+                Localization_CellMouseUp(this, new DataGridViewCellMouseEventArgs(-1, HitInfo.RowIndex, e.X, e.Y, e));
+            }
+        }
+
+        protected override void OnMouseDoubleClick(MouseEventArgs e)
+        {
+            base.OnMouseDoubleClick(e);
+            HitTestInfo HitInfo = HitTest(e.X, e.Y);
+            if (IsMono && HitInfo.Type == DataGridViewHitTestType.RowHeader)
+            {
+                OnRowHeaderMouseDoubleClick(new DataGridViewCellMouseEventArgs(-1, HitInfo.RowIndex, e.X, e.Y, e));
+            }
         }
 
         protected override void OnDefaultValuesNeeded(DataGridViewRowEventArgs e)
@@ -210,6 +267,11 @@ namespace Localization_Editor
             if (e.RowIndex >= 0 && Rows[e.RowIndex].IsNewRow)
             {
                 NewRowChange = e;
+                return;
+            }
+            // Mono raises a change also when an edit that changed nothing ends.
+            if (IsCurrentCellInEditMode && CurrentCell.ColumnIndex == e.ColumnIndex && CurrentCell.RowIndex == e.RowIndex && Convert.ToString(CurrentCell.Value) == EditStartValue)
+            {
                 return;
             }
             base.OnCellValueChanged(e);

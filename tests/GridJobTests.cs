@@ -88,12 +88,15 @@ public class GridJobTests
     {
         using (EditorSession Session = new EditorSession(Row(Helper.COLOR_PH, "A", "a"), Row(Helper.COLOR_PH, "B", "b"), Row(Helper.COLOR_PH, "C", "c")))
         {
-            Session.SelectRows(1);
+            bool Shown = false;
+            Session.ContextMenu().Popup += (Sender, Args) => Shown = true;
+            CloseMenuLater(Session);
+            OnRowHeader(Session.Grid, "OnMouseUp", MouseButtons.Right, 1);
+            Assert.True(Shown);
             Session.ClickContextMenu("Delete");
             Assert.Equal(new[] { "A", "C" }, Session.VisibleKeys());
 
-            typeof(LocalizationGridView).GetMethod("OnRowHeaderMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(Session.Grid, new object[] { new DataGridViewCellMouseEventArgs(-1, 0, 0, 0, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0)) });
+            OnRowHeader(Session.Grid, "OnMouseDoubleClick", MouseButtons.Left, 0);
             Assert.Equal(new[] { "A", "", "C" }, Session.VisibleKeys());
         }
     }
@@ -104,8 +107,7 @@ public class GridJobTests
         string MultiLine = "Say \"hi\"" + Environment.NewLine + "twice";
         using (EditorSession Session = new EditorSession(Row(Helper.COLOR_LORVOZA, "A", MultiLine), Row(Helper.COLOR_GDD, "B", "b"), Row(Helper.COLOR_PH, "C", "c")))
         {
-            Rectangle Header = Session.Grid.GetCellDisplayRectangle(-1, 0, false);
-            Invoke(Session.Grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, Header.X + 5, Header.Y + 5, 0));
+            OnRowHeader(Session.Grid, "OnMouseDown", MouseButtons.Left, 0);
             Session.SelectRows(0, 1);
             Session.Grid.CopyDataFromCells();
             Assert.Equal("A\t\"Say \"\"hi\"\"" + Environment.NewLine + "twice\"" + Environment.NewLine + "B\tb", Clipboard.GetText());
@@ -119,8 +121,7 @@ public class GridJobTests
             Assert.Equal(Helper.ToHex(Helper.COLOR_LORVOZA), Entrys[3].color);
             Assert.Equal(Helper.ToHex(Helper.COLOR_GDD), Entrys[4].color);
 
-            Header = Session.Grid.GetCellDisplayRectangle(-1, 1, false);
-            Invoke(Session.Grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, Header.X + 5, Header.Y + 5, 0));
+            OnRowHeader(Session.Grid, "OnMouseDown", MouseButtons.Left, 1);
             Session.SelectRows(1);
             Session.Grid.CutDataFromCells();
             Session.Grid.CurrentCell = Session.Grid[0, 3];
@@ -260,9 +261,21 @@ public class GridJobTests
 
     /// <summary>
     /// Releases the right mouse button on a cell, which builds the spelling suggestions and shows
-    /// the context menu; a second thread closes the menu again through the form's message loop.
+    /// the context menu.
     /// </summary>
     public static MenuItem SpellingMenuFor(EditorSession Session, int Column, int Row)
+    {
+        CloseMenuLater(Session);
+        Session.Grid.CurrentCell = Session.Grid[Column, Row];
+        typeof(LocalizationGridView).GetMethod("OnCellMouseUp", BindingFlags.NonPublic | BindingFlags.Instance)
+            .Invoke(Session.Grid, new object[] { new DataGridViewCellMouseEventArgs(Column, Row, 5, 5, new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0)) });
+        return Session.ContextMenu().MenuItems[0];
+    }
+
+    /// <summary>
+    /// A second thread closes the context menu, once shown, through the form's message loop.
+    /// </summary>
+    private static void CloseMenuLater(EditorSession Session)
     {
         ContextMenu Menu = Session.ContextMenu();
         System.Threading.Thread Closer = new System.Threading.Thread(() =>
@@ -274,10 +287,6 @@ public class GridJobTests
             }));
         });
         Closer.Start();
-        Session.Grid.CurrentCell = Session.Grid[Column, Row];
-        typeof(LocalizationGridView).GetMethod("OnCellMouseUp", BindingFlags.NonPublic | BindingFlags.Instance)
-            .Invoke(Session.Grid, new object[] { new DataGridViewCellMouseEventArgs(Column, Row, 5, 5, new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0)) });
-        return Menu.MenuItems[0];
     }
 
     [Fact]
@@ -292,6 +301,12 @@ public class GridJobTests
             Invoke(Session.Grid, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, Last.X + 5, Last.Y + 5, 0));
             Assert.Equal(new[] { "KEY_07", "KEY_08", "KEY_09", "KEY_10" }, Session.VisibleKeys().OrderBy(k => k));
         }
+    }
+
+    private static void OnRowHeader(LocalizationGridView Grid, string Method, MouseButtons Button, int Row)
+    {
+        Rectangle Header = Grid.GetCellDisplayRectangle(-1, Row, false);
+        Invoke(Grid, Method, new MouseEventArgs(Button, 1, Header.X + 5, Header.Y + 5, 0));
     }
 
     private static void Invoke(LocalizationGridView Grid, string Method, MouseEventArgs Args)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Localization_Editor;
 using Xunit;
@@ -17,6 +18,34 @@ public class GridMendTests
             Assert.Equal("", Session.Grid[1, 0].ErrorText);
         }
         System.IO.File.Delete(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "user.dic"));
+    }
+
+    [Fact]
+    public void KeyEditKeepsStatusUnlessTheKeyChanges()
+    {
+        using (EditorSession Session = new EditorSession(new Entry(Helper.ToHex(Helper.COLOR_LORVOZA), "A", "a")))
+        {
+            Session.Grid.CurrentCell = Session.Grid[0, 0];
+            Session.Grid.BeginEdit(true);
+            Session.Grid.EndEdit();
+            Assert.Equal(Helper.COLOR_LORVOZA, Session.Grid.Rows[0].DefaultCellStyle.BackColor);
+            Session.Type(0, 0, "B");
+            Assert.Equal(Helper.COLOR_PH, Session.Grid.Rows[0].DefaultCellStyle.BackColor);
+        }
+    }
+
+    [Fact]
+    public void EscapeGivesTheKeyboardBackToTheGrid()
+    {
+        using (EditorSession Session = new EditorSession(new Entry(Helper.ToHex(Helper.COLOR_PH), "A", "a")))
+        {
+            Session.Grid.CurrentCell = Session.Grid[1, 0];
+            Session.Grid.BeginEdit(true);
+            Session.Grid.EditingControl.Focus();
+            typeof(Control).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Session.Grid.EditingControl, new object[] { Keys.Escape });
+            Assert.False(Session.Grid.IsCurrentCellInEditMode);
+            Assert.Same(Session.Grid, Session.Editor.ActiveControl);
+        }
     }
 
     [Fact]
