@@ -110,7 +110,7 @@ namespace Localization_Editor
 
         /// <summary>
         /// Records the grid's rows as an undo step, unless they equal the last step, and keeps
-        /// CurrentLocalization equal to the grid.
+        /// CurrentLocalization equal to the grid, whose words it counts again.
         /// </summary>
         public void AddBackUpStep()
         {
@@ -120,6 +120,8 @@ namespace Localization_Editor
                 BackUpSteps.Add(Step);
             }
             CurrentLocalization = Step;
+            Grid.CountWord(Step);
+            Grid.SelectionChangedEventUnhandled = true;
         }
 
         private static bool SameEntrys(Localization First, Localization Second)
@@ -296,10 +298,6 @@ namespace Localization_Editor
             Localization Localization = ExcelExporter.ImportFromExcel(Path);
             BackUpSteps.Clear();
             Grid.SetCurrentLocalization(Localization);
-            // Under Mono every row that SetCurrentLocalization adds raises CellValueChanged, which
-            // counts the words of the rows before it; count the shown rows again.
-            Grid.CountWord(CurrentLocalization);
-            Grid.SelectionChangedEventUnhandled = true;
             HeadlinePopulate();
         }
 

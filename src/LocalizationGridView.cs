@@ -958,7 +958,7 @@ namespace Localization_Editor
                         }
                     }
 
-                    RightClickMenu.Show(Parent, Point, LeftRightAlignment.Right);
+                    RightClickMenu.Show(this, Point, LeftRightAlignment.Right);
                 }
             }
         }

@@ -88,13 +88,15 @@ public class GridJobTests
     {
         using (EditorSession Session = new EditorSession(Row(Helper.COLOR_PH, "A", "a"), Row(Helper.COLOR_PH, "B", "b"), Row(Helper.COLOR_PH, "C", "c")))
         {
-            bool Shown = false;
-            Session.ContextMenu().Popup += (Sender, Args) => Shown = true;
+            Control ShownOn = null;
+            Session.ContextMenu().Popup += (Sender, Args) => ShownOn = Session.ContextMenu().SourceControl;
             CloseMenuLater(Session);
             OnRowHeader(Session.Grid, "OnMouseUp", MouseButtons.Right, 1);
-            Assert.True(Shown);
+            Assert.Same(Session.Grid, ShownOn);
             Session.ClickContextMenu("Delete");
             Assert.Equal(new[] { "A", "C" }, Session.VisibleKeys());
+            WaitForWordCount();
+            Assert.Matches(@"Word count: \d+/2\b", (string)Session.Grid.Columns[1].HeaderCell.Value);
 
             OnRowHeader(Session.Grid, "OnMouseDoubleClick", MouseButtons.Left, 0);
             Assert.Equal(new[] { "A", "", "C" }, Session.VisibleKeys());
@@ -365,12 +367,20 @@ public class GridJobTests
                 }
             };
             Session.Grid.CurrentCell = Session.Grid[1, 0];
-            DateTime End = DateTime.Now.AddSeconds(1.5);
-            while (DateTime.Now < End)
-            {
-                Application.DoEvents();
-            }
+            WaitForWordCount();
             Assert.Contains("Word count: 3/", Painted);
+        }
+    }
+
+    /// <summary>
+    /// Runs the message loop while the grid's counting thread, which looks once a second, counts.
+    /// </summary>
+    private static void WaitForWordCount()
+    {
+        DateTime End = DateTime.Now.AddSeconds(1.5);
+        while (DateTime.Now < End)
+        {
+            Application.DoEvents();
         }
     }
 }
