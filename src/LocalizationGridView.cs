@@ -298,7 +298,7 @@ namespace Localization_Editor
                 try
                 {
                     // Values outside the Int16 range or non-numeric input fall back to inserting
-                    // one row.
+                    // one row; a number below one inserts none.
                     Number = Int16.Parse(Input);
                 }
                 catch (Exception Ex)
@@ -307,9 +307,12 @@ namespace Localization_Editor
                     Number = 1;
                 }
                 
-                EnteringValues = true;
-                InsertRows(ClickedRow + 1, Number);
-                EnteringValues = false;
+                if (Number > 0)
+                {
+                    EnteringValues = true;
+                    InsertRows(ClickedRow + 1, Number);
+                    EnteringValues = false;
+                }
             }
         }
 
@@ -388,7 +391,8 @@ namespace Localization_Editor
 
         private void FindInFiles(System.Object sender, System.EventArgs e)
         {
-            Thread thread = new Thread(FindKeyInProject);
+            string Key = base[0, CurrentCell.RowIndex].Value.ToString();
+            Thread thread = new Thread(() => FindKeyInProject(Key));
             thread.Start();
         }
 
@@ -580,7 +584,7 @@ namespace Localization_Editor
         {
             EndEdit();
             ParentForm.ChangeFont = true;
-            for (int i = 0; i < 10000; ++i)
+            for (int i = 0; i < RowsBound.Length; ++i)
             {
                 RowsBound[i] = true;
             }
@@ -607,6 +611,8 @@ namespace Localization_Editor
 
             regions = graphics.MeasureCharacterRanges(text, font, rect, format);
             rect = regions[0].GetBounds(graphics);
+            regions[0].Dispose();
+            format.Dispose();
 
             return new Size((int)(rect.Right + 1.0f), (int)rect.Height);
         }
@@ -674,6 +680,7 @@ namespace Localization_Editor
 
                         // RowsBound marks rows whose height must be measured again; measuring once
                         // and clearing the flag avoids doing it on every paint.
+                        FitRowsBound();
                         if (e.ColumnIndex == 1 && RowsBound[e.RowIndex])
                         {
                             Rows[e.RowIndex].Height = Row.GetPreferredHeight(e.RowIndex, DataGridViewAutoSizeRowMode.AllCellsExceptHeader, false);
@@ -694,8 +701,11 @@ namespace Localization_Editor
                         }
                         else
                         {
-                            e.Graphics.FillRectangle(new SolidBrush(Rows[e.RowIndex].DefaultCellStyle.SelectionBackColor), e.CellBounds);
-                            e.Graphics.DrawString(Text, DefaultCellStyle.Font, new SolidBrush(Rows[e.RowIndex].DefaultCellStyle.SelectionForeColor), e.CellBounds, FormatOfCells);
+                            using (Brush Back = new SolidBrush(Rows[e.RowIndex].DefaultCellStyle.SelectionBackColor), Fore = new SolidBrush(Rows[e.RowIndex].DefaultCellStyle.SelectionForeColor))
+                            {
+                                e.Graphics.FillRectangle(Back, e.CellBounds);
+                                e.Graphics.DrawString(Text, DefaultCellStyle.Font, Fore, e.CellBounds, FormatOfCells);
+                            }
                         }
                     }
                     else if (Rows[e.RowIndex].IsNewRow)
@@ -704,8 +714,11 @@ namespace Localization_Editor
                     }
                     else
                     {
-                        e.Graphics.FillRectangle(new SolidBrush(Rows[e.RowIndex].DefaultCellStyle.BackColor), e.CellBounds);
-                        e.Graphics.DrawString(Text, DefaultCellStyle.Font, new SolidBrush(Rows[e.RowIndex].DefaultCellStyle.ForeColor), e.CellBounds, FormatOfCells);
+                        using (Brush Back = new SolidBrush(Rows[e.RowIndex].DefaultCellStyle.BackColor), Fore = new SolidBrush(Rows[e.RowIndex].DefaultCellStyle.ForeColor))
+                        {
+                            e.Graphics.FillRectangle(Back, e.CellBounds);
+                            e.Graphics.DrawString(Text, DefaultCellStyle.Font, Fore, e.CellBounds, FormatOfCells);
+                        }
                     }
 
                     e.Graphics.DrawRectangle(BorderPen, e.CellBounds);
@@ -743,7 +756,7 @@ namespace Localization_Editor
                                 }
                                 // Matching on word boundaries finds the whole word, not a
                                 // substring inside a longer word.
-                                int index = System.Text.RegularExpressions.Regex.Match(splited[row], @"\b" + word + @"\b").Index;
+                                int index = System.Text.RegularExpressions.Regex.Match(splited[row], @"\b" + Regex.Escape(word) + @"\b").Index;
                                 string begin = splited[row].Substring(0, index);
                                 // Width of the text before the word on that line gives the X
                                 // offset where the underline starts.
@@ -794,8 +807,8 @@ namespace Localization_Editor
         }
 
         /// <summary>
-        /// Only sets a flag; the word counting thread does the work, so changing the selection does
-        /// not count words on the UI thread.
+        /// Only sets a flag; the word counting thread looks at it once a second, so a run of
+        /// selection changes is counted once.
         /// </summary>
         private void LocalizationGridView_SelectionChanged(object sender, EventArgs e)
         {
@@ -803,7 +816,8 @@ namespace Localization_Editor
         }
 
         /// <summary>
-        /// Runs on its own thread, checking the flag once a second until FormClosed is set.
+        /// Runs on its own thread, checking the flag once a second until FormClosed is set; the
+        /// selection is read and the header painted on the window's thread.
         /// </summary>
         private void CountSelectedText()
         {
@@ -812,24 +826,26 @@ namespace Localization_Editor
                 if (SelectionChangedEventUnhandled)
                 {
                     SelectionChangedEventUnhandled = false;
-                    SelectedWordCount = 0;
-                    char[] seps = { '\n', '\r', ' ' };
-
-                    foreach (DataGridViewCell Cell in SelectedCells)
-                    {
-                        if (Cell.ColumnIndex == 1)
-                        {
-                            if (Cell.Value != null)
-                            {
-                                string[] words = Cell.Value.ToString().Split(seps, StringSplitOptions.RemoveEmptyEntries);
-                                SelectedWordCount += words.Length;
-                            }
-                        }
-                    }
-                    // The header is painted on the window's thread.
                     if (IsHandleCreated)
                     {
-                        BeginInvoke(new Action(() => DisplayWordCount(TotalWordCount, SelectedWordCount)));
+                        BeginInvoke(new Action(() =>
+                        {
+                            SelectedWordCount = 0;
+                            char[] seps = { '\n', '\r', ' ' };
+
+                            foreach (DataGridViewCell Cell in SelectedCells)
+                            {
+                                if (Cell.ColumnIndex == 1)
+                                {
+                                    if (Cell.Value != null)
+                                    {
+                                        string[] words = Cell.Value.ToString().Split(seps, StringSplitOptions.RemoveEmptyEntries);
+                                        SelectedWordCount += words.Length;
+                                    }
+                                }
+                            }
+                            DisplayWordCount(TotalWordCount, SelectedWordCount);
+                        }));
                     }
                 }
                 Thread.Sleep(1000);
@@ -971,7 +987,7 @@ namespace Localization_Editor
             {
                 // Replaces every whole-word occurrence of the misspelled word in the cell,
                 // ignoring case.
-                string Corrected = Regex.Replace((string)SelectedCell.Value, @"\b" + (string)Item.Tag + @"\b", Item.Text, RegexOptions.IgnoreCase);
+                string Corrected = Regex.Replace((string)SelectedCell.Value, @"\b" + Regex.Escape((string)Item.Tag) + @"\b", Item.Text, RegexOptions.IgnoreCase);
                 SelectedCell.Value = Corrected;
             }
         }
@@ -1010,7 +1026,7 @@ namespace Localization_Editor
                             Cell.Selected = false;
                         }
 
-                        if (CellCollumnIndex >= 0 && CellRowIndex < HitInfo.RowIndex)
+                        if (CellCollumnIndex >= 0 && CellRowIndex >= 0 && CellRowIndex < HitInfo.RowIndex)
                         {
                             for (int i = HitInfo.RowIndex; i >= CellRowIndex; --i)
                             {
@@ -1021,7 +1037,7 @@ namespace Localization_Editor
                                 }
                             }
                         }
-                        else if (CellRowIndex > HitInfo.RowIndex)
+                        else if (CellCollumnIndex >= 0 && CellRowIndex > HitInfo.RowIndex)
                         {
                             for (int i = HitInfo.RowIndex; i <= CellRowIndex; ++i)
                             {
@@ -1080,6 +1096,7 @@ namespace Localization_Editor
         {
             if (e.ColumnIndex > -1 && e.RowIndex > -1)
             {
+                FitRowsBound();
                 RowsBound[e.RowIndex] = true;
                 // Editing a key marks the row as PH.
                 if ((!EnteringDefault) && e.ColumnIndex == 0)
@@ -1400,7 +1417,7 @@ namespace Localization_Editor
         {
             if (!ShowRightClickMenu)
             {
-                string Value = this[CellCollumnIndex, CellRowIndex].Value.ToString();
+                string Value = Convert.ToString(this[CellCollumnIndex, CellRowIndex].Value);
                 int DigitCount = 0;
                 bool ShouldAddZero = false;
                 int Number = Helper.GetNumberPartOfString(Value, ref DigitCount, ref ShouldAddZero);
@@ -1982,7 +1999,7 @@ namespace Localization_Editor
             }
 
             // Both columns are copied when the first selected cell is not in the pressed column,
-            // or when a row header was pressed.
+            // or when a row header was pressed, and each row has both of its cells selected.
             bool CopyBothColumns = lastCellIndex != 0;
 
             if (PressedColumn < 0)
@@ -1991,14 +2008,21 @@ namespace Localization_Editor
                 PressedColumn = 0;
             }
 
+            for (int i = 0; i < CopyCells.Count; i += 2)
+            {
+                if (i + 1 == CopyCells.Count || CopyCells[i + 1].RowIndex != CopyCells[i].RowIndex)
+                {
+                    CopyBothColumns = false;
+                }
+            }
+
             for (int i = 0; i < CopyCells.Count; ++i)
             {
                 if (CopyBothColumns)
                 {
                     string Value1 = (CopyCells[i].Value != null) ? CopyCells[i].Value.ToString() : "";
                     CopyData += Value1 + "\t";
-                    // In two-column mode cells are taken in pairs, so each row must have both
-                    // cells selected.
+                    // In two-column mode cells are taken in pairs, one row each.
                     i++;
                     string Value2 = (CopyCells[i].Value != null) ? CopyCells[i].Value.ToString() : "";
                     CopyColors.Add(Helper.ToHex(Rows[CopyCells[i].RowIndex].DefaultCellStyle.BackColor));
@@ -2114,14 +2138,25 @@ namespace Localization_Editor
         }
         
         /// <summary>
-        /// Flags the first 10000 rows to be measured again; RowsBound has a fixed size, so rows
-        /// beyond that index go past the end of the array.
+        /// Flags every row to be measured again.
         /// </summary>
         public void SetRowSizeChanged()
         {
-            for (int i = 0; i < 10000; ++i)
+            for (int i = 0; i < RowsBound.Length; ++i)
             {
                 RowsBound[i] = true;
+            }
+        }
+
+        /// <summary>
+        /// RowsBound grows with the rows; once it grows, every row is measured again.
+        /// </summary>
+        private void FitRowsBound()
+        {
+            if (RowsBound.Length < Rows.Count)
+            {
+                Array.Resize(ref RowsBound, Rows.Count * 2);
+                SetRowSizeChanged();
             }
         }
 
@@ -2176,11 +2211,12 @@ namespace Localization_Editor
         }
 
         /// <summary>
-        /// Runs on a worker thread from the menu and reads the current cell from there.
+        /// Runs on a worker thread from the menu with the current row's key, read on the window's
+        /// thread.
         /// </summary>
-        void FindKeyInProject()
+        void FindKeyInProject(string Key)
         {
-            List<String> paths = Helper.FindScript(base[0, CurrentCell.RowIndex].Value.ToString());
+            List<String> paths = Helper.FindScript(Key);
             foreach (String path in paths)
             {
                 if (path != null)

@@ -77,9 +77,13 @@ public class GridJobTests
             Assert.Equal(new[] { "A", "", "", "", "B" }, Session.Grid.GetCurrentLocalization()._Entrys.Select(e => e.textKey));
             Input = "abc";
             Session.ClickContextMenu("Insert");
-            Answer.Stop();
             Assert.Equal(6, Session.Grid.GetCurrentLocalization().Count());
             Assert.Equal(Helper.COLOR_CLEAR, Session.Grid.Rows[1].DefaultCellStyle.BackColor);
+            Input = "10001";
+            Session.ClickContextMenu("Insert");
+            Answer.Stop();
+            Session.Type(0, 10006, "LAST KEY");
+            Assert.Equal("LAST_KEY", Session.Key(10006));
         }
     }
 
@@ -130,6 +134,12 @@ public class GridJobTests
             Session.Grid.PasteDataFromClipBoard();
             Assert.Equal(new[] { "A", "C", "A", "B" }, Session.VisibleKeys());
             Assert.Equal("b", Session.Grid[1, 3].Value);
+
+            Rectangle KeyCell = Session.Grid.GetCellDisplayRectangle(0, 3, false);
+            Invoke(Session.Grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, KeyCell.X + 5, KeyCell.Y + 5, 0));
+            Session.Grid.CurrentCell = Session.Grid[1, 3];
+            Session.Grid.CopyDataFromCells();
+            Assert.Equal("b", Clipboard.GetText());
         }
     }
 
@@ -253,10 +263,11 @@ public class GridJobTests
     [Fact]
     public void SuggestionReplacesTheWord()
     {
-        using (EditorSession Session = new EditorSession(Row(Helper.COLOR_PH, "A", "a qick fox")))
+        using (EditorSession Session = new EditorSession(Row(Helper.COLOR_PH, "A", "a qick fo(x")))
         {
-            MenuItem Word = SpellingMenuFor(Session, 1, 0).MenuItems.Cast<MenuItem>().Single(m => m.Text == "qick");
-            Word.MenuItems.Cast<MenuItem>().First(m => m.Text == "quick").PerformClick();
+            MenuItem Spelling = SpellingMenuFor(Session, 1, 0);
+            Spelling.MenuItems.Cast<MenuItem>().Single(m => m.Text == "qick").MenuItems.Cast<MenuItem>().First(m => m.Text == "quick").PerformClick();
+            Spelling.MenuItems.Cast<MenuItem>().Single(m => m.Text == "fo(x").MenuItems.Cast<MenuItem>().First(m => m.Text == "fox").PerformClick();
             Assert.Equal("a quick fox", Session.Grid[1, 0].Value);
         }
     }
@@ -302,6 +313,18 @@ public class GridJobTests
             Invoke(Session.Grid, "OnMouseMove", new MouseEventArgs(MouseButtons.Right, 0, Last.X + 5, Last.Y + 5, 0));
             Invoke(Session.Grid, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, Last.X + 5, Last.Y + 5, 0));
             Assert.Equal(new[] { "KEY_07", "KEY_08", "KEY_09", "KEY_10" }, Session.VisibleKeys().OrderBy(k => k));
+
+            OnRowHeader(Session.Grid, "OnMouseDown", MouseButtons.Right, 3);
+            Invoke(Session.Grid, "OnMouseMove", new MouseEventArgs(MouseButtons.Right, 0, First.X + 5, First.Y + 5, 0));
+            Assert.Empty(Session.Grid.SelectedCells);
+
+            Session.Grid.InsertRows(4, 1);
+            Rectangle Empty = Session.Grid.GetCellDisplayRectangle(1, 4, false);
+            Rectangle Above = Session.Grid.GetCellDisplayRectangle(1, 3, false);
+            Invoke(Session.Grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, Empty.X + 5, Empty.Y + 5, 0));
+            Invoke(Session.Grid, "OnMouseMove", new MouseEventArgs(MouseButtons.Right, 0, Above.X + 5, Above.Y + 5, 0));
+            Invoke(Session.Grid, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, Above.X + 5, Above.Y + 5, 0));
+            Assert.Equal("", Session.Grid[1, 3].Value);
         }
     }
 
