@@ -125,13 +125,13 @@ namespace Localization_Editor
 
         /// <summary>
         /// Full paths of the files under the data folder three levels above the working directory
-        /// that contain the key.
+        /// that contain the key; an empty key, as of a row added by Insert, finds none.
         /// </summary>
         public static List<string> FindScript(string Key)
         {
             List<string> Paths = new List<string>();
             string Folder = Path.GetFullPath(Path.Combine("..", "..", "..", "data"));
-            if (Directory.Exists(Folder))
+            if (Key != "" && Directory.Exists(Folder))
             {
                 foreach (string File in Directory.GetFiles(Folder, "*", SearchOption.AllDirectories))
                 {

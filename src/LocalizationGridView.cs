@@ -391,7 +391,7 @@ namespace Localization_Editor
 
         private void FindInFiles(System.Object sender, System.EventArgs e)
         {
-            string Key = base[0, CurrentCell.RowIndex].Value.ToString();
+            string Key = Convert.ToString(base[0, CurrentCell.RowIndex].Value);
             Thread thread = new Thread(() => FindKeyInProject(Key));
             thread.Start();
         }
@@ -477,7 +477,7 @@ namespace Localization_Editor
             {
                 if(CurrentCell.ColumnIndex == 0)
                 {
-                    List<String> paths = Helper.FindScript(base[0, CurrentCell.RowIndex].Value.ToString());
+                    List<String> paths = Helper.FindScript(Convert.ToString(base[0, CurrentCell.RowIndex].Value));
                     foreach (String path in paths)
                     {
                         if (path != null)

@@ -79,6 +79,9 @@ public class GridJobTests
             Session.ClickContextMenu("Insert");
             Assert.Equal(6, Session.Grid.GetCurrentLocalization().Count());
             Assert.Equal(Helper.COLOR_CLEAR, Session.Grid.Rows[1].DefaultCellStyle.BackColor);
+            Session.Grid.CurrentCell = Session.Grid[0, 1];
+            object[] AltW = { new Message(), Keys.W | Keys.Alt };
+            typeof(LocalizationGridView).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Session.Grid, AltW);
             Input = "10001";
             Session.ClickContextMenu("Insert");
             Answer.Stop();

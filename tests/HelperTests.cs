@@ -62,6 +62,7 @@ public class HelperTests
             Directory.SetCurrentDirectory(Working);
             List<string> Paths = Helper.FindScript("MENU_START");
             Assert.Equal(new[] { Path.Combine(Root, "data", "scripts", "menu.lua") }, Paths);
+            Assert.Empty(Helper.FindScript(""));
         }
         finally
         {
