@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Localization_Editor;
 using Xunit;
 
-public class GridMendTests
+public class GridCornerCaseTests
 {
     [Fact]
     public void WordWithoutSuggestionsCanBeAdded()
@@ -13,7 +13,7 @@ public class GridMendTests
         using (EditorSession Session = new EditorSession(new Entry(Helper.ToHex(Helper.COLOR_PH), "A", "a qzxjvqk fox")))
         {
             Assert.Empty(Editor._spellChecker.GetSuggestions("qzxjvqk")["qzxjvqk"]);
-            MenuItem Word = GridJobTests.SpellingMenuFor(Session, 1, 0).MenuItems.Cast<MenuItem>().Single(m => m.Text == "qzxjvqk");
+            MenuItem Word = GridTests.SpellingMenuFor(Session, 1, 0).MenuItems.Cast<MenuItem>().Single(m => m.Text == "qzxjvqk");
             Word.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Add word to dictionary").PerformClick();
             Assert.Equal("", Session.Grid[1, 0].ErrorText);
         }

@@ -9,7 +9,7 @@ using ClosedXML.Excel;
 using Localization_Editor;
 using Xunit;
 
-public class GridJobTests
+public class GridTests
 {
     private static Entry Row(Color Color, string Key, string Text)
     {
