@@ -153,15 +153,15 @@ namespace Localization_Editor
             RightClickMenu.MenuItems.Add(0, spellingSuggestions);
 
             RightClickMenu.MenuItems.Add("Delete", new System.EventHandler(DeleteRow));
-            RightClickMenu.MenuItems.Add("Insert", new System.EventHandler(InsetRow));
+            RightClickMenu.MenuItems.Add("Insert", new System.EventHandler(Insert));
             RightClickMenu.MenuItems.Add("Copy", new System.EventHandler(Copy));
             RightClickMenu.MenuItems.Add("Cut", new System.EventHandler(Cut));
             RightClickMenu.MenuItems.Add("Paste", new System.EventHandler(Paste));
             RightClickMenu.MenuItems.Add("Paste Insert", new System.EventHandler(PasteInsert));
             RightClickMenu.MenuItems.Add("-");
-            RightClickMenu.MenuItems.Add("LORVOZA Localized", new System.EventHandler(SetColorCHECKED));
+            RightClickMenu.MenuItems.Add("LORVOZA Localized", new System.EventHandler(SetColorLORVOZA));
             RightClickMenu.MenuItems.Add("Calrolio Localized", new System.EventHandler(SetColorGDD));
-            RightClickMenu.MenuItems.Add("Inactive", new System.EventHandler(SetColorNEW));
+            RightClickMenu.MenuItems.Add("Inactive", new System.EventHandler(SetColorINACTIVE));
             RightClickMenu.MenuItems.Add("PH", new System.EventHandler(SetColorPH));
             RightClickMenu.MenuItems.Add("Clear", new System.EventHandler(SetColorCLEAR));
             RightClickMenu.MenuItems.Add("-");
@@ -288,7 +288,7 @@ namespace Localization_Editor
             }
         }
 
-        private void InsetRow(System.Object sender, System.EventArgs e)
+        private void Insert(System.Object sender, System.EventArgs e)
         {
             DialogResult Result = InsertForm.ShowDialog();
             if (Result == DialogResult.OK)
@@ -339,7 +339,7 @@ namespace Localization_Editor
             EnteringValues = false;
         }
 
-        private void SetColorNEW(System.Object sender, System.EventArgs e)
+        private void SetColorINACTIVE(System.Object sender, System.EventArgs e)
         {
             ColorRows(Helper.COLOR_INACTIVE);
         }
@@ -354,7 +354,7 @@ namespace Localization_Editor
             ColorRows(Helper.COLOR_GDD);                
         }
 
-        private void SetColorCHECKED(System.Object sender, System.EventArgs e)
+        private void SetColorLORVOZA(System.Object sender, System.EventArgs e)
         {
             ColorRows(Helper.COLOR_LORVOZA);      
         }
@@ -1597,12 +1597,12 @@ namespace Localization_Editor
         /// <summary>
         /// Filters rows by status colour; comment rows always stay visible.
         /// </summary>
-        public void SelectByColor(bool Ph, bool Lorvoza, bool Gdd, bool New, bool Remove, bool Clear, bool EffectInvs)
+        public void SelectByColor(bool Ph, bool Lorvoza, bool Gdd, bool Inactive, bool Remove, bool Clear, bool IncludeHidden)
         {
 
             foreach (DataGridViewRow Row in Rows)
             {
-                if (!Row.IsNewRow && (Row.Visible || EffectInvs))
+                if (!Row.IsNewRow && (Row.Visible || IncludeHidden))
                 {
                     if ((Row.Cells[0].Value != null ? Row.Cells[0].Value.ToString() : "").StartsWith(";"))
                     {
@@ -1617,7 +1617,7 @@ namespace Localization_Editor
                     {
                         Row.Visible = true;
                     }
-                    else if (Row.DefaultCellStyle.BackColor == Helper.COLOR_INACTIVE && New != false)
+                    else if (Row.DefaultCellStyle.BackColor == Helper.COLOR_INACTIVE && Inactive != false)
                     {
                         Row.Visible = true;
                     }
