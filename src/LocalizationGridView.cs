@@ -897,7 +897,7 @@ namespace Localization_Editor
                 // No menu appears for the trailing new row.
                 if (e.RowIndex >= 0 && e.RowIndex != Rows.Count - 1)
                 {
-                    bool CurrentIsInSelected = true;
+                    bool CurrentIsNotSelected = true;
                     // if column index less than 0 than it's click on row header
                     if (e.ColumnIndex >= 0)
                     {
@@ -905,17 +905,14 @@ namespace Localization_Editor
                         {
                             foreach (DataGridViewCell Cell in SelectedCells)
                             {
-                                // The flag is named the other way round: it turns false when the
-                                // clicked cell is already selected, and then the selection is
-                                // kept.
                                 if (Cell == base[e.ColumnIndex, e.RowIndex])
                                 {
-                                    CurrentIsInSelected = false;
+                                    CurrentIsNotSelected = false;
                                     break;
                                 }
                             }
 
-                            if (CurrentIsInSelected)
+                            if (CurrentIsNotSelected)
                             {
                                 foreach (DataGridViewCell Cell in SelectedCells)
                                 {
