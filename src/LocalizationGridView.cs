@@ -600,16 +600,14 @@ namespace Localization_Editor
             // Empty text has zero size and is not measured.
             if (text == "") return new Size(0, 0);
 
-            System.Drawing.StringFormat format = new System.Drawing.StringFormat();
+            StringFormat format = new StringFormat();
             RectangleF rect = new RectangleF(0, 0, 1000, 1000);
             CharacterRange[] ranges = { new CharacterRange(0, text.Length) };
-
-            Region[] regions = new Region[1];
 
             format.SetMeasurableCharacterRanges(ranges);
             format.FormatFlags = StringFormatFlags.MeasureTrailingSpaces;
 
-            regions = graphics.MeasureCharacterRanges(text, font, rect, format);
+            Region[] regions = graphics.MeasureCharacterRanges(text, font, rect, format);
             rect = regions[0].GetBounds(graphics);
             regions[0].Dispose();
             format.Dispose();
@@ -756,17 +754,16 @@ namespace Localization_Editor
                                 }
                                 // Matching on word boundaries finds the whole word, not a
                                 // substring inside a longer word.
-                                int index = System.Text.RegularExpressions.Regex.Match(splited[row], @"\b" + Regex.Escape(word) + @"\b").Index;
+                                int index = Regex.Match(splited[row], @"\b" + Regex.Escape(word) + @"\b").Index;
                                 string begin = splited[row].Substring(0, index);
                                 // Width of the text before the word on that line gives the X
                                 // offset where the underline starts.
-                                Size size = Localization_Editor.LocalizationGridView.MeasureDisplayStringWidth(e.Graphics, begin, font);
+                                Size size = MeasureDisplayStringWidth(e.Graphics, begin, font);
 
-                                SizeF sizee = e.Graphics.MeasureString(word, font);
-                                int textHeight = (int)sizee.Height;
+                                int textHeight = (int)e.Graphics.MeasureString(word, font).Height;
 
                                 Point StartOfLine = new Point(e.CellBounds.Left, e.CellBounds.Top + (textHeight * (row + 1))-5);
-                                Size wordSize = Localization_Editor.LocalizationGridView.MeasureDisplayStringWidth(e.Graphics, word, font);
+                                Size wordSize = MeasureDisplayStringWidth(e.Graphics, word, font);
                                 Point EndOfLine = StartOfLine;
                                 EndOfLine.X += wordSize.Width;
                                 StartOfLine.X += size.Width;
