@@ -1963,7 +1963,6 @@ namespace Localization_Editor
         {
             string CopyData = "";
             CopyColors.Clear();
-            int lastCellIndex;
             List<DataGridViewCell> CopyCells = new List<DataGridViewCell>();
             foreach (DataGridViewCell Cell in SelectedCells)
             {
@@ -1982,19 +1981,9 @@ namespace Localization_Editor
                 }
             }
 
-            int p = SelectedCells[0].ColumnIndex;
-            if (p == PressedColumn)
-            {
-                lastCellIndex = 0;
-            }
-            else
-            {
-                lastCellIndex = 1;
-            }
-
             // Both columns are copied when the first selected cell is not in the pressed column,
             // or when a row header was pressed, and each row has both of its cells selected.
-            bool CopyBothColumns = lastCellIndex != 0;
+            bool CopyBothColumns = SelectedCells[0].ColumnIndex != PressedColumn;
 
             if (PressedColumn < 0)
             {
@@ -2031,7 +2020,7 @@ namespace Localization_Editor
                     }
                     if (i < CopyCells.Count - 1)
                     {
-                        CopyData += Environment.NewLine; ;
+                        CopyData += Environment.NewLine;
                     }
 
                 }
