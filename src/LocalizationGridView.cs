@@ -1428,7 +1428,7 @@ namespace Localization_Editor
                     if (Number != -1)
                     {
                         // Keeps a leading zero for numbers below 10 when the source had one.
-                        if (Number < 10 && ShouldAddZero != false)
+                        if (Number < 10 && ShouldAddZero)
                         {
                             Cell.Value = Value + "0" + Number.ToString();
                         }
@@ -1603,27 +1603,27 @@ namespace Localization_Editor
                         Row.Visible = true;
                         continue;
                     }
-                    if (Row.DefaultCellStyle.BackColor == Helper.COLOR_REMOVE && Remove != false)
+                    if (Row.DefaultCellStyle.BackColor == Helper.COLOR_REMOVE && Remove)
                     {
                         Row.Visible = true;
                     }
-                    else if (Row.DefaultCellStyle.BackColor == Helper.COLOR_CLEAR && Clear != false)
+                    else if (Row.DefaultCellStyle.BackColor == Helper.COLOR_CLEAR && Clear)
                     {
                         Row.Visible = true;
                     }
-                    else if (Row.DefaultCellStyle.BackColor == Helper.COLOR_INACTIVE && Inactive != false)
+                    else if (Row.DefaultCellStyle.BackColor == Helper.COLOR_INACTIVE && Inactive)
                     {
                         Row.Visible = true;
                     }
-                    else if (Row.DefaultCellStyle.BackColor == Helper.COLOR_GDD && Gdd != false)
+                    else if (Row.DefaultCellStyle.BackColor == Helper.COLOR_GDD && Gdd)
                     {
                         Row.Visible = true;
                     }
-                    else if (Row.DefaultCellStyle.BackColor == Helper.COLOR_LORVOZA && Lorvoza != false)
+                    else if (Row.DefaultCellStyle.BackColor == Helper.COLOR_LORVOZA && Lorvoza)
                     {
                         Row.Visible = true;
                     }
-                    else if (Row.DefaultCellStyle.BackColor == Helper.COLOR_PH && Ph != false)
+                    else if (Row.DefaultCellStyle.BackColor == Helper.COLOR_PH && Ph)
                     {
                         Row.Visible = true;
                     }
