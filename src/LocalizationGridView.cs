@@ -1026,8 +1026,7 @@ namespace Localization_Editor
                             {
                                 if (!Rows[i].IsNewRow)
                                 {
-                                    DataGridViewCell Cell = this[CellCollumnIndex, i];
-                                    Cell.Selected = true;
+                                    this[CellCollumnIndex, i].Selected = true;
                                 }
                             }
                         }
@@ -1037,8 +1036,7 @@ namespace Localization_Editor
                             {
                                 if (!Rows[i].IsNewRow)
                                 {
-                                    DataGridViewCell Cell = this[CellCollumnIndex, i];
-                                    Cell.Selected = true;
+                                    this[CellCollumnIndex, i].Selected = true;
                                 }
                             }
                         }
