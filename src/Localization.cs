@@ -41,9 +41,8 @@ namespace Localization_Editor {
 		public void Clone(Localization Localization) {
 			this.Clear();
 			foreach (Entry e in Localization._Entrys) {
-				// The entry is copied twice, once here and once in Add, and the source list is
-				// never touched.
-				this.Add(new Entry(e));
+				// Add stores a copy, so the source list is never touched.
+				this.Add(e);
 			}
 		}
 	}
