@@ -42,7 +42,7 @@ namespace Localization_Editor
             MenuItem EditMenu = Menu.MenuItems.Add("Edit");
             EditMenu.MenuItems.Add(new MenuItem("Undo", new EventHandler(Undo), Shortcut.CtrlZ));
             MenuItem ViewMenu = Menu.MenuItems.Add("View");
-            FontItems = new MenuItem[3];
+            FontItems = new MenuItem[Grid.Fonts.Length];
             for (int i = 0; i < FontItems.Length; ++i)
             {
                 FontItems[i] = ViewMenu.MenuItems.Add("Font size " + Grid.Fonts[i].Size, new EventHandler(SelectFont));
