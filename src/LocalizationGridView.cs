@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
 using System.IO;
-using System.Diagnostics;
 using System.Threading;
 using System.Text.RegularExpressions;
 using NHunspell;
